@@ -4,10 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using cydavia.portallib;
-using cydavia.tools;
-using cydavia.ResultLibrary;
-using PortalClientLibrary;
 using System.ServiceProcess;
 
 namespace cydavia.PortalClient
@@ -54,7 +50,7 @@ namespace cydavia.PortalClient
                 iUser.Text = Data.User;
                 iPwd.Text = Data.Password;
                 iSSL.Checked = Data.UseSSL;
-                rReceived.Checked = Data.Target == PortalSettings.TargetType.Received;
+                rReceived.Checked = Data.Target == PortalSettings.UploadTargetType.Received;
                 rSent.Checked = !rReceived.Checked;
                 iDownloadall.Checked = Data.DownloadEverything;
 
@@ -183,7 +179,7 @@ namespace cydavia.PortalClient
             Data.UseSSL = iSSL.Checked;
             // Exactly one of the two radio buttons is checked, so anything other than Received is
             // saved as Sent.
-            Data.Target = rReceived.Checked ? PortalSettings.TargetType.Received : PortalSettings.TargetType.Sent;
+            Data.Target = rReceived.Checked ? PortalSettings.UploadTargetType.Received : PortalSettings.UploadTargetType.Sent;
             // Actions is a working copy; Data keeps its old actions until Save, so Cancel leaves
             // them as they were.
             Data.Actions.Clear();
@@ -331,22 +327,22 @@ namespace cydavia.PortalClient
             SetButtons();
         }
 
-        private string ActionName(FileAction action)
+        internal static string ActionName(FileAction action)
         {
             switch (action.Action)
             {
                 case FileAction.ActionType.Archiv: return "cydavia ARCHIV Import";
-                case FileAction.ActionType.cydaviaB2B: return "cydavia B2B Import";
-                case FileAction.ActionType.BuerowareArchiv: return "BüroWARE Import";
-                case FileAction.ActionType.ZIP: return "Speichern und extrahieren";
-                case FileAction.ActionType.Simple: return "Speichern";
-                case FileAction.ActionType.XML: return "XML Transformieren";
-                case FileAction.ActionType.Batch: return "Batch ausführen";
-                case FileAction.ActionType.IxolutionArchiv: return "Inoxision ARCHIV Import";
+                case FileAction.ActionType.B2B: return "cydavia B2B Import";
+                case FileAction.ActionType.BW: return "BüroWARE Import";
+                case FileAction.ActionType.Extract: return "Speichern und extrahieren";
+                case FileAction.ActionType.Save: return "Speichern";
+                case FileAction.ActionType.Transform: return "XML Transformieren";
+                case FileAction.ActionType.Execute: return "Batch ausführen";
+                case FileAction.ActionType.Inoxision: return "Inoxision ARCHIV Import";
 
                 // A provider action shows the provider's display name when a loaded provider has a
                 // matching GUID, and the raw GUID otherwise.
-                case FileAction.ActionType.Provider:
+                case FileAction.ActionType.External:
                     foreach (IOutputProvider ip in Shared.Provider)
                     {
                         if (ip.ProviderGUID == action.ProviderGUID)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Xceed;
 using System.Web;
 using System.Net.Mail;
 using System.Text;
@@ -156,6 +157,177 @@ namespace cydavia.PortalClient
     }
     #endregion
 
+    #endregion
+
+    #region PortalSettings
+    /// <summary>
+    /// This class represents the settings of one Portal Client download job
+    /// </summary>
+    [Serializable]
+    public class PortalSettings : FileClassBase
+    {
+        /// <summary>
+        /// Enumerates the document lists a job can download
+        /// </summary>
+        public enum UploadTargetType
+        {
+            Received = 0,
+            Sent = 1
+        }
+
+        public PortalSettings() : base()
+        {
+        }
+
+        protected PortalSettings(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            Name = info.GetString("Name");
+            ServerName = info.GetString("ServerName");
+            PortalName = info.GetString("PortalName");
+            User = info.GetString("User");
+            Password = info.GetString("Password");
+            LogFile = info.GetString("LogFile");
+            Interval = info.GetInt32("Interval");
+            Enabled = info.GetBoolean("Enabled");
+            UseSSL = info.GetBoolean("UseSSL");
+            DownloadEverything = info.GetBoolean("DownloadEverything");
+            EnableLogging = info.GetBoolean("EnableLogging");
+            NeedPDF = info.GetBoolean("NeedPDF");
+            NeedTIFF = info.GetBoolean("NeedTIFF");
+            NeedXML = info.GetBoolean("NeedXML");
+            NeedCSV = info.GetBoolean("NeedCSV");
+            NeedSignature = info.GetBoolean("NeedSignature");
+            NeedSignatureCheck = info.GetBoolean("NeedSignatureCheck");
+            Target = (UploadTargetType)info.GetInt32("Target");
+            object[] idata = (object[])info.GetValue("Actions", typeof(object[]));
+            foreach (object obj in idata)
+                Actions.Add((FileAction)FileClassBase.SetObject(obj));
+        }
+
+        #region Properties
+
+        string _Name = "";
+        public string Name
+        {
+            get { return _Name; }
+            set { _Name = (value == null ? "" : value); }
+        }
+
+        string _ServerName = "";
+        public string ServerName
+        {
+            get { return _ServerName; }
+            set { _ServerName = (value == null ? "" : value); }
+        }
+
+        string _PortalName = "";
+        public string PortalName
+        {
+            get { return _PortalName; }
+            set { _PortalName = (value == null ? "" : value); }
+        }
+
+        string _User = "";
+        public string User
+        {
+            get { return _User; }
+            set { _User = (value == null ? "" : value); }
+        }
+
+        string _Password = "";
+        public string Password
+        {
+            get { return _Password; }
+            set { _Password = (value == null ? "" : value); }
+        }
+
+        string _LogFile = "";
+        public string LogFile
+        {
+            get { return _LogFile; }
+            set { _LogFile = (value == null ? "" : value); }
+        }
+
+        int _Interval = 360;
+        /// <summary>
+        /// Represents the time in seconds between two downloads
+        /// </summary>
+        public int Interval
+        {
+            get { return _Interval; }
+            set { _Interval = value; }
+        }
+
+        public bool Enabled { get; set; }
+
+        public bool UseSSL { get; set; }
+
+        public bool DownloadEverything { get; set; }
+
+        public bool EnableLogging { get; set; }
+
+        public bool NeedPDF { get; set; }
+
+        public bool NeedTIFF { get; set; }
+
+        public bool NeedXML { get; set; }
+
+        public bool NeedCSV { get; set; }
+
+        public bool NeedSignature { get; set; }
+
+        public bool NeedSignatureCheck { get; set; }
+
+        public UploadTargetType Target { get; set; }
+
+        List<FileAction> _Actions = new List<FileAction>();
+        public List<FileAction> Actions
+        {
+            get { return _Actions; }
+        }
+        #endregion
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Name", Name);
+            info.AddValue("ServerName", ServerName);
+            info.AddValue("PortalName", PortalName);
+            info.AddValue("User", User);
+            info.AddValue("Password", Password);
+            info.AddValue("LogFile", LogFile);
+            info.AddValue("Interval", Interval);
+            info.AddValue("Enabled", Enabled);
+            info.AddValue("UseSSL", UseSSL);
+            info.AddValue("DownloadEverything", DownloadEverything);
+            info.AddValue("EnableLogging", EnableLogging);
+            info.AddValue("NeedPDF", NeedPDF);
+            info.AddValue("NeedTIFF", NeedTIFF);
+            info.AddValue("NeedXML", NeedXML);
+            info.AddValue("NeedCSV", NeedCSV);
+            info.AddValue("NeedSignature", NeedSignature);
+            info.AddValue("NeedSignatureCheck", NeedSignatureCheck);
+            info.AddValue("Target", (int)Target);
+            object[] odata = new object[Actions.Count];
+            for (int i = 0; i < Actions.Count; i++)
+                odata[i] = Actions[i].GetObject();
+            info.AddValue("Actions", odata);
+        }
+
+        /// <summary>
+        /// Settings are the same when their names are: a name is unique in the settings file
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            PortalSettings settings = obj as PortalSettings;
+            return settings != null && settings.Name == Name;
+        }
+
+        public override int GetHashCode()
+        {
+            return Name.GetHashCode();
+        }
+    }
     #endregion
 
     #region FileAction
