@@ -31,7 +31,8 @@ namespace cydavia.PortalClient
 
         public string GetFileByType(string type, FileAction action, bool fullPath)
         {
-            return GetFileByType(type, action, fullPath, UseNameMapping);
+            // the download itself keeps its unmapped name: Archiv and BW save it in the temp folder so and delete it by this name
+            return GetFileByType(type, action, fullPath, UseNameMapping && type != "att");
         }
 
         /// <summary>

@@ -564,7 +564,7 @@ namespace cydavia.PortalClient
 							sw.Write(trans);
 							sw.Close();
 						}
-						TransformXml(file, action, xml, pfile, transfile);
+						TransformXml(file, action, file.GetFileByType("xml", action, true), pfile, transfile);
 						file.Files.Add(transfile);
 						File.Delete(pfile);
 					}
@@ -617,7 +617,7 @@ namespace cydavia.PortalClient
 					}
 				if (xml.Contains("<DataTransformation><![CDATA[") && !xml.Contains("<DataTransformation><![CDATA[]]></DataTransformation>"))
 				{
-					string t = new System.Text.RegularExpressions.Regex(@"^.*<DataTransformation><!\[CDATA\[(.*)\]\]<\/DataTransformation>.*$", System.Text.RegularExpressions.RegexOptions.Singleline).Replace(xml, "$1");
+					string t = new System.Text.RegularExpressions.Regex(@"^.*<DataTransformation><!\[CDATA\[(.*)\]\]><\/DataTransformation>.*$", System.Text.RegularExpressions.RegexOptions.Singleline).Replace(xml, "$1");
 					if (t.Trim() == "")
 						return null;
 					return t;

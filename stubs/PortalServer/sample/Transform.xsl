@@ -1,0 +1,1 @@
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform"><xsl:output method="text"/><xsl:template match="/Rechnung">Rechnung <xsl:value-of select="Nummer"/> ueber <xsl:value-of select="Betrag"/> EUR</xsl:template></xsl:stylesheet>
