@@ -725,10 +725,10 @@ namespace cydavia.PortalClient
 						abc.Add(t);
 					}
 				}
-				if(File.Exists(Path.Combine(Path.GetTempPath(), "bw" + bwsource + ".pdf")))
+				if(File.Exists(Path.Combine(action.TargetDirectory, "bw" + bwsource + ".pdf")))
 				{
-					this.Log("Deleting existing file \"" + Path.Combine(Path.GetTempPath(), "bw" + bwsource + ".pdf") + "\"");
-					File.Delete(Path.Combine(Path.GetTempPath(), "bw" + bwsource + ".pdf"));
+					this.Log("Deleting existing file \"" + Path.Combine(action.TargetDirectory, "bw" + bwsource + ".pdf") + "\"");
+					File.Delete(Path.Combine(action.TargetDirectory, "bw" + bwsource + ".pdf"));
 				}
 				if(file.GetFileByType("pdf", action, true) != null)
 					File.Move(file.GetFileByType("pdf", action, true), Path.Combine(action.TargetDirectory, "bw" + bwsource + ".pdf"));
