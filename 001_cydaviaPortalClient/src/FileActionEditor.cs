@@ -75,14 +75,14 @@ namespace cydavia.PortalClient
             this.bCancel = new System.Windows.Forms.Button();
             this.SuspendLayout();
             this.label1.Location = new System.Drawing.Point(12, 15);
-            this.label1.Size = new System.Drawing.Size(90, 13);
+            this.label1.AutoSize = true;
             this.label1.Text = "Aktion";
             this.iAction.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.iAction.Location = new System.Drawing.Point(108, 12);
             this.iAction.Name = "iAction";
             this.iAction.Size = new System.Drawing.Size(240, 21);
             this.label2.Location = new System.Drawing.Point(12, 42);
-            this.label2.Size = new System.Drawing.Size(90, 13);
+            this.label2.AutoSize = true;
             this.label2.Text = "Zielverzeichnis";
             this.iTargetDirectory.Location = new System.Drawing.Point(108, 39);
             this.iTargetDirectory.Name = "iTargetDirectory";

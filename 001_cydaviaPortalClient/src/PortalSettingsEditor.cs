@@ -405,7 +405,7 @@ namespace cydavia.PortalClient
                 if (rd.Canceled) return;
 
                 string[] p = new System.Text.RegularExpressions.Regex(
-                    @"^https?:\/\/([^\/]+)\/[^\?]+(\d+)$",
+                    @"^https?:\/\/([^\/]+)\/[^\?]+?(\d+)$",
                     System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace(rd.Url, "$1;$2")
                     .Split(";".ToCharArray(), 2);
 
