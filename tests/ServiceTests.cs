@@ -1,5 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using PortalServerStandIn;
 using Xunit;
 
 namespace cydavia.PortalClient.Tests
@@ -22,6 +27,55 @@ namespace cydavia.PortalClient.Tests
                 Assert.Equal(0, service.ExitCode);
                 Assert.Contains("OnAfterInstall", output);
             }
+        }
+
+        [Fact]
+        public void ServiceRunsItsWorkersUnderMonoServiceUntilStopped()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            string target = Path.Combine(Path.GetTempPath(), "pcservice" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(target);
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            PortalServer server = new PortalServer(port, Path.Combine(folder, "sample"), 50);
+            server.Start();
+
+            PortalSettings settings = new PortalSettings();
+            settings.Name = "Dienst";
+            settings.ServerName = "127.0.0.1:" + port;
+            settings.PortalName = "4711";
+            settings.User = "kunde";
+            settings.Password = "geheim";
+            settings.Enabled = true;
+            FileAction action = new FileAction();
+            action.TargetDirectory = target;
+            settings.Actions.Add(action);
+            PortalSettingsFile dat = new PortalSettingsFile();
+            dat.Settings.Add(settings);
+            dat.Save(Path.Combine(folder, "pc.dat"));
+            string log = Path.Combine(folder, "pc.log");
+            File.Delete(log);
+            string lockfile = Path.Combine(target, "service.lock");
+            try
+            {
+                Process.Start("mono-service", "-l:" + lockfile + " -d:" + folder + " PortalClientService.exe").WaitForExit();
+                for (int i = 0; i < 100 && Directory.GetFiles(target, "*.att").Length < 2; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(2, Directory.GetFiles(target, "*.att").Length);
+            }
+            finally
+            {
+                Process.Start("kill", File.ReadAllText(lockfile).Trim()).WaitForExit();
+                for (int i = 0; i < 50 && !File.ReadAllText(log).Contains("Service stopped"); i++)
+                    Thread.Sleep(100);
+                server.Stop();
+                File.Delete(Path.Combine(folder, "pc.dat"));
+                Directory.Delete(target, true);
+            }
+            Assert.Contains("Starting service", File.ReadAllText(log));
+            Assert.Contains("Service stopped", File.ReadAllText(log));
         }
     }
 }
