@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using PortalServerStandIn;
 using Xunit;
@@ -35,10 +33,7 @@ namespace cydavia.PortalClient.Tests
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             string target = Path.Combine(Path.GetTempPath(), "pcservice" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(target);
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = WorkerTests.FreePort();
             PortalServer server = new PortalServer(port, Path.Combine(folder, "sample"), 50);
             server.Start();
 

@@ -47,12 +47,18 @@ namespace cydavia.PortalClient.Tests
         {
             if (Server != null)
                 Server.Stop();
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            Port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            Port = FreePort();
             Server = new PortalServer(Port, Portal, pageSize);
             Server.Start();
+        }
+
+        public static int FreePort()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
         }
 
         PortalSettings Config(params FileAction.ActionType[] types)
