@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Xceed;
 using System.Collections.Generic;
 using Xunit;
 
@@ -9,21 +8,29 @@ namespace cydavia.PortalClient.Tests
     public class SettingsFileTests
     {
         [Fact]
-        public void GZipReportsProgress()
+        public void SaveAndLoadReportTheirProgress()
         {
+            PortalSettingsFile dat = new PortalSettingsFile();
+            for (int i = 0; i < 50; i++)
+            {
+                PortalSettings settings = new PortalSettings();
+                settings.Name = "Konfiguration " + i;
+                dat.Settings.Add(settings);
+            }
             List<int> progress = new List<int>();
-            GZip.StatusEvent handler = (total, current, percent) => progress.Add(percent);
-            GZip.Status += handler;
-            byte[] data = new byte[20000];
-            new Random(1).NextBytes(data);
-            MemoryStream ms = new MemoryStream();
-            GZip.Compress(ms, data);
-            ms.Position = 0;
-            byte[] back = GZip.Decompress(ms);
-            GZip.Status -= handler;
-            Assert.Equal(data, back);
+            FileBase.CompressingProgressChangedDelegate handler = (total, current, percent) => progress.Add(percent);
+            FileBase.CompressingProgressChanged += handler;
+            string file = Path.GetTempFileName();
+            dat.Save(file);
+            int saved = progress.Count;
+            PortalSettingsFile loaded = (PortalSettingsFile)PortalSettingsFile.Load(file);
+            FileBase.CompressingProgressChanged -= handler;
+            File.Delete(file);
+
+            Assert.Equal(50, loaded.Settings.Count);
+            Assert.True(saved > 1 && progress.Count > saved + 1);
+            Assert.Equal(100, progress[saved - 1]);
             Assert.Equal(100, progress[progress.Count - 1]);
-            Assert.True(progress.Count > 2);
         }
 
         [Fact]
