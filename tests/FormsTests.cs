@@ -108,12 +108,7 @@ namespace cydavia.PortalClient.Tests
 
         static PortalSettings Settings(string name)
         {
-            PortalSettings settings = new PortalSettings();
-            settings.Name = name;
-            settings.ServerName = "portal.example";
-            settings.PortalName = "4711";
-            settings.User = "kunde";
-            settings.Password = "geheim";
+            PortalSettings settings = WorkerTests.Account(name, "portal.example");
             foreach (FileAction.ActionType type in new FileAction.ActionType[] { FileAction.ActionType.Save, FileAction.ActionType.Extract, FileAction.ActionType.BW })
             {
                 FileAction action = new FileAction();

@@ -37,12 +37,7 @@ namespace cydavia.PortalClient.Tests
             PortalServer server = new PortalServer(port, Path.Combine(folder, "sample"), 50);
             server.Start();
 
-            PortalSettings settings = new PortalSettings();
-            settings.Name = "Dienst";
-            settings.ServerName = "127.0.0.1:" + port;
-            settings.PortalName = "4711";
-            settings.User = "kunde";
-            settings.Password = "geheim";
+            PortalSettings settings = WorkerTests.Account("Dienst", "127.0.0.1:" + port);
             settings.Enabled = true;
             FileAction action = new FileAction();
             action.TargetDirectory = target;

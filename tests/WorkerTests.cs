@@ -61,14 +61,23 @@ namespace cydavia.PortalClient.Tests
             return port;
         }
 
+        /// <summary>
+        /// Settings with the login of the sample's account
+        /// </summary>
+        public static PortalSettings Account(string name, string server)
+        {
+            PortalSettings settings = new PortalSettings();
+            settings.Name = name;
+            settings.ServerName = server;
+            settings.PortalName = "4711";
+            settings.User = "kunde";
+            settings.Password = "geheim";
+            return settings;
+        }
+
         PortalSettings Config(params FileAction.ActionType[] types)
         {
-            PortalSettings config = new PortalSettings();
-            config.Name = "Test";
-            config.ServerName = "127.0.0.1:" + Port;
-            config.PortalName = "4711";
-            config.User = "kunde";
-            config.Password = "geheim";
+            PortalSettings config = Account("Test", "127.0.0.1:" + Port);
             config.EnableLogging = true;
             config.LogFile = Path.Combine(Root, "worker.log");
             foreach (FileAction.ActionType type in types)
