@@ -63,7 +63,7 @@ namespace PortalServerStandIn
         }
 
         /// <summary>
-        /// Answers one HTTP request a connection. A request through a proxy names the whole URL,
+        /// Answers one HTTP request a connection, one connection after the other. A request through a proxy names the whole URL,
         /// so the stand-in serves as the proxy that PortalClient.ini names too.
         /// </summary>
         void Serve()
@@ -143,8 +143,7 @@ namespace PortalServerStandIn
                 string zip = Path.Combine(dir, Path.GetFileName(form["file"]) + ".zip");
                 if (!File.Exists(zip))
                     return new byte[0];
-                lock (Downloaded)
-                    Downloaded.Add(target + "/" + form["file"]);
+                Downloaded.Add(target + "/" + form["file"]);
                 return File.ReadAllBytes(zip);
             }
 
@@ -155,8 +154,7 @@ namespace PortalServerStandIn
             if (form["request"] == "all")
                 ids.RemoveRange(0, Math.Min(ids.Count, int.Parse(form["filecounter"] ?? "0")));
             else
-                lock (Downloaded)
-                    ids.RemoveAll(id => Downloaded.Contains(target + "/" + id));
+                ids.RemoveAll(id => Downloaded.Contains(target + "/" + id));
 
             StringBuilder reply = new StringBuilder("0\n" + ids.Count + "\n");
             for (int i = 0; i < ids.Count && i < PageSize; i++)
