@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Collections.Generic;
 using PortalServerStandIn;
 using Xunit;
 
@@ -96,7 +97,12 @@ namespace cydavia.PortalClient.Tests
             PortalSettingsFile dat = new PortalSettingsFile();
             dat.Settings.Add(config);
             Worker worker = new Worker(config, null, null, dat, Ini);
-            Assert.True(worker.DoAction());
+            bool done = false;
+            Thread thread = new Thread(() => done = worker.DoAction());
+            thread.IsBackground = true;
+            thread.Start();
+            Assert.True(thread.Join(30000), "the worker did not finish");
+            Assert.True(done);
             worker.Timer.Stop();
             return worker;
         }
@@ -151,10 +157,12 @@ namespace cydavia.PortalClient.Tests
         {
             PortalSettings config = Config(FileAction.ActionType.Execute);
             string exec = Target(FileAction.ActionType.Execute, "Exec.bat");
-            File.WriteAllText(exec, "#!/bin/sh\necho \"$1 $2 $(ls $2)\" >> exec.log\n");
+            // more output than a pipe holds
+            File.WriteAllText(exec, "#!/bin/sh\necho \"$1 $2 $(ls $2)\" >> exec.log\nseq 1 40000\n");
             System.Diagnostics.Process.Start("chmod", "+x " + exec).WaitForExit();
             Run(config);
             Assert.Equal("4711 4711.att 4711.att\n4712 4712.att 4712.att\n", File.ReadAllText(Target(FileAction.ActionType.Execute, "exec.log")));
+            Assert.Contains("\n39999\n40000\n\"", Log());
         }
 
         [Fact]
@@ -324,21 +332,42 @@ namespace cydavia.PortalClient.Tests
             Run(config);
             Assert.Contains("Error receiving file list: Anmeldung fehlgeschlagen", Log());
 
-            // a reply of one line, then a list with a line that is no base64 and one of an old version
+            // a reply of one line, then a list with a line that is no base64 and one of an old version,
+            // then a list that announces more, after which none are left or the list fails (null: an HTTP error)
             string old = Convert.ToBase64String(Encoding.UTF8.GetBytes("4711\n2026-12-01\nR-4711"));
-            foreach (string reply in new string[] { "kaputt", "0\n2\n!kein base64!\n" + old + "\n" })
+            string more = "0\n2\n" + Convert.ToBase64String(Encoding.UTF8.GetBytes("4711\n2026-12-01\nR-4711\nLieferant GmbH\nRechnung\n119.00\nK-100\n0\n0\n0\n0\n0\n0\n" + Convert.ToBase64String(Encoding.UTF8.GetBytes("att=4711.zip")) + "\n0")) + "\n";
+            foreach (string[] replies in new string[][] { new string[] { "kaputt" }, new string[] { "0\n2\n!kein base64!\n" + old + "\n" }, new string[] { more, "", "0\n0\n" }, new string[] { more, "", null } })
             {
                 HttpListener listener = new HttpListener();
                 listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
                 Server.Stop();
                 listener.Start();
-                listener.BeginGetContext(result =>
+                // each request gets the next reply, the last one again and again
+                Queue<string> queue = new Queue<string>(replies);
+                AsyncCallback answer = null;
+                answer = result =>
                 {
-                    HttpListenerContext context = listener.EndGetContext(result);
-                    byte[] data = Encoding.UTF8.GetBytes(reply);
-                    context.Response.OutputStream.Write(data, 0, data.Length);
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = listener.EndGetContext(result);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        return;
+                    }
+                    string reply = queue.Count > 1 ? queue.Dequeue() : queue.Peek();
+                    if (reply == null)
+                        context.Response.StatusCode = 500;
+                    else
+                    {
+                        byte[] data = Encoding.UTF8.GetBytes(reply);
+                        context.Response.OutputStream.Write(data, 0, data.Length);
+                    }
                     context.Response.Close();
-                }, null);
+                    listener.BeginGetContext(answer, null);
+                };
+                listener.BeginGetContext(answer, null);
                 Worker worker = Run(Config(FileAction.ActionType.Save));
                 listener.Close();
                 Assert.False(worker.MoreAvailable);

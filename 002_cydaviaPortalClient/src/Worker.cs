@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Web;
 using System.Xml.Xsl;
 using Xceed.FileSystem;
@@ -336,6 +337,7 @@ namespace cydavia.PortalClient
 		private List<PortalFile> GetFileList()
 		{
 			string listtext = "";
+			_MoreAvailable = false;
 
 			try
 			{
@@ -469,6 +471,7 @@ namespace cydavia.PortalClient
 			}
 			catch (Exception ex)
 			{
+				_MoreAvailable = false;
 				Log("Error getting file list: " + ex.Message);
 				Logging.Write(ex.ToString() + "\n" + listtext);
 				PortalService.MailError(ex.ToString());
@@ -897,20 +900,22 @@ namespace cydavia.PortalClient
 					
 					Log("Executing \"" + exec + "\"");
 					p.Start();
+					Task<string> error = p.StandardError.ReadToEndAsync();
+					Task<string> output = p.StandardOutput.ReadToEndAsync();
 					p.WaitForExit();
 					Log("Exit code: " + p.ExitCode);
 
 					string stderr;
 					if (p.StandardError.BaseStream.CanRead)
 					{
-						stderr = p.StandardError.ReadToEnd();
+						stderr = error.Result;
 						if (stderr != "")
 							Log("Error: \"" + stderr + "\"");
 					}
 					string stdout;
 					if (p.StandardOutput.BaseStream.CanRead)
 					{
-						stdout = p.StandardOutput.ReadToEnd();
+						stdout = output.Result;
 						if (stdout != "")
 							Log("Output: \"" + stdout + "\"");
 					}
