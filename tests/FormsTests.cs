@@ -287,6 +287,23 @@ namespace cydavia.PortalClient.Tests
             System.Net.WebProxy proxySettings = (System.Net.WebProxy)ProxySettings.HttpProxy;
             Assert.Equal(new Uri("http://127.0.0.1:8089/"), proxySettings.Address);
             Assert.Equal("geheim", ((System.Net.NetworkCredential)proxySettings.Credentials).Password);
+
+            // an FTP password that cannot be read; FTP through the HTTP proxy, then without a proxy
+            File.AppendAllText(IniFile, "UseFtpProxy=true\nFtpAuth=true\nFtpProxyPwd=kaputt\n");
+            WithForms(() => Main("/proxy"), proxy =>
+            {
+                Assert.Equal("", Get<TextBox>(proxy, "iFtpPwd").Text);
+                Get<CheckBox>(proxy, "iCopyHttp").Checked = true;
+                Get<Button>(proxy, "bSave").PerformClick();
+            });
+            Assert.Equal(proxySettings.Address, ((System.Net.WebProxy)ProxySettings.FtpProxy).Address);
+            WithForms(() => Main("/proxy"), proxy =>
+            {
+                Get<CheckBox>(proxy, "iUseFtpProxy").Checked = false;
+                Get<Button>(proxy, "bSave").PerformClick();
+            });
+            ProxySettings.INI = new IniFile(IniFile, true);
+            Assert.Null(ProxySettings.FtpProxy);
         }
     }
 }

@@ -59,7 +59,11 @@ namespace cydavia.PortalClient
                     if (this.iFtpAuth.Checked = INI["FtpAuth"] == "true")
                     {
                         this.iFtpUser.Text = INI["FtpProxyUser"];
-                        this.iFtpPwd.Text = Crypting.DESDecrypt(INI["FtpProxyPwd"], ENCPWD);
+                        try
+                        {
+                            this.iFtpPwd.Text = Crypting.DESDecrypt(INI["FtpProxyPwd"], ENCPWD);
+                        }
+                        catch { }
                         this.iFtpDomain.Text = INI["FtpProxyDomain"];
                     }
                 }
@@ -231,6 +235,7 @@ namespace cydavia.PortalClient
             }
             else
             {
+                INI["CopyHttpProxy"] = "";
                 INI["FtpProxyAddr"] = "";
                 INI["FtpProxyPort"] = "";
                 INI["FtpProxyUser"] = "";
