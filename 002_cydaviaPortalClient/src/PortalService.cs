@@ -52,7 +52,8 @@ namespace cydavia.PortalClient
 
             Logging.Log("Starting a new service instance", "Service");
             InitializeComponent();
-            LOG = EventLog;
+            if (LOG == null)
+                LOG = EventLog;
 
             //check for new configurations every 10 seconds
             ConfigTimer.Interval = 10000;
@@ -112,15 +113,18 @@ namespace cydavia.PortalClient
             //reload configuration
             LoadConfig();
 
-            Workers.Remove(worker);
-            PortalSettings config = DAT.GetSettingsByName(worker.Config.Name);
-            if (config != null && config.Enabled)
+            lock (THREADLOCK)
             {
-                worker = new Worker(config, this, LOG, DAT, INI);
-                Logging.Log("Running " + worker.Config.Name + " again", "Service");
-                Workers.Add(worker);
-                worker.OnDone += new Worker.DoneDelegate(worker_OnDone);
-                worker.Work();
+                Workers.Remove(worker);
+                PortalSettings config = DAT.GetSettingsByName(worker.Config.Name);
+                if (config != null && config.Enabled)
+                {
+                    worker = new Worker(config, this, LOG, DAT, INI);
+                    Logging.Log("Running " + worker.Config.Name + " again", "Service");
+                    Workers.Add(worker);
+                    worker.OnDone += new Worker.DoneDelegate(worker_OnDone);
+                    worker.Work();
+                }
             }
         }
 
