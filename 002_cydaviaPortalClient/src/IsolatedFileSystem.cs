@@ -74,7 +74,7 @@ namespace cydavia.PortalClient
                 else
                     ISFM.Remove();
 
-                return false;
+                return true;
             }
             catch
             {

@@ -29,9 +29,16 @@ namespace cydavia.PortalClient
         {
             FileStream fs = new FileStream(fileName, FileMode.Open);
             GZip.Status += new GZip.StatusEvent(CompressingProgressChangedEventHandler);
-            MemoryStream ms = new MemoryStream(GZip.Decompress(fs));
-            GZip.Status -= new GZip.StatusEvent(CompressingProgressChangedEventHandler);
-            fs.Close();
+            MemoryStream ms;
+            try
+            {
+                ms = new MemoryStream(GZip.Decompress(fs));
+            }
+            finally
+            {
+                GZip.Status -= new GZip.StatusEvent(CompressingProgressChangedEventHandler);
+                fs.Close();
+            }
             return new SoapFormatter().Deserialize(ms);
         }
 
@@ -41,17 +48,23 @@ namespace cydavia.PortalClient
         /// <param name="fileName"></param>
         public virtual void Save(string fileName)
         {
-            if (File.Exists(fileName))
-                File.Delete(fileName);
-
             MemoryStream ms = new MemoryStream();
             new SoapFormatter().Serialize(ms, this);
 
+            if (File.Exists(fileName))
+                File.Delete(fileName);
+
             FileStream fs = new FileStream(fileName, FileMode.CreateNew);
             GZip.Status += new GZip.StatusEvent(CompressingProgressChangedEventHandler);
-            GZip.Compress(fs, ms.ToArray());
-            GZip.Status -= new GZip.StatusEvent(CompressingProgressChangedEventHandler);
-            fs.Close();
+            try
+            {
+                GZip.Compress(fs, ms.ToArray());
+            }
+            finally
+            {
+                GZip.Status -= new GZip.StatusEvent(CompressingProgressChangedEventHandler);
+                fs.Close();
+            }
         }
 
         public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
