@@ -48,6 +48,7 @@ namespace cydavia.PortalClient.Tests
             string log = Path.Combine(folder, "pc.log");
             File.Delete(log);
             string lockfile = Path.Combine(target, "service.lock");
+            bool ended = false;
             try
             {
                 Process.Start("mono-service", "-l:" + lockfile + " -d:" + folder + " PortalClientService.exe").WaitForExit();
@@ -57,15 +58,21 @@ namespace cydavia.PortalClient.Tests
             }
             finally
             {
-                Process.Start("kill", File.ReadAllText(lockfile).Trim()).WaitForExit();
-                for (int i = 0; i < 50 && !File.ReadAllText(log).Contains("Service stopped"); i++)
+                string pid = File.ReadAllText(lockfile).Trim();
+                Process.Start("kill", pid).WaitForExit();
+                // mono-service deletes its lock file when the service has ended; one that does not end is killed
+                for (int i = 0; i < 100 && File.Exists(lockfile); i++)
                     Thread.Sleep(100);
+                ended = !File.Exists(lockfile);
+                if (!ended)
+                    Process.Start("kill", "-9 " + pid).WaitForExit();
                 server.Stop();
                 File.Delete(Path.Combine(folder, "pc.dat"));
                 Directory.Delete(target, true);
             }
             Assert.Contains("Starting service", File.ReadAllText(log));
             Assert.Contains("Service stopped", File.ReadAllText(log));
+            Assert.True(ended, "the service did not end");
         }
     }
 }
