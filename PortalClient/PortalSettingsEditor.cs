@@ -138,8 +138,8 @@ namespace cydavia.PortalClient
             // comparing by reference lets the settings being edited keep their own name.
             if (iName.Text != "")
             {
-                PortalSettings p = Program.DAT.GetSettingsByName(iName.Text);
-                if (p != null && p != Data)
+                PortalSettings other = Program.DAT.GetSettingsByName(iName.Text);
+                if (other != null && other != Data)
                 {
                     iSave.Enabled = false;
                     iName.BackColor = Color.Red;
@@ -343,11 +343,11 @@ namespace cydavia.PortalClient
                 // A provider action shows the provider's display name when a loaded provider has a
                 // matching GUID, and the raw GUID otherwise.
                 case FileAction.ActionType.External:
-                    foreach (IOutputProvider ip in Shared.Provider)
+                    foreach (IOutputProvider provider in Shared.Provider)
                     {
-                        if (ip.ProviderGUID == action.ProviderGUID)
+                        if (provider.ProviderGUID == action.ProviderGUID)
                         {
-                            return ip.DisplayName;
+                            return provider.DisplayName;
                         }
                     }
                     return action.ProviderGUID;
@@ -404,18 +404,18 @@ namespace cydavia.PortalClient
 
                 if (rd.Canceled) return;
 
-                string[] p = new System.Text.RegularExpressions.Regex(
+                string[] parts = new System.Text.RegularExpressions.Regex(
                     @"^https?:\/\/([^\/]+)\/[^\?]+?(\d+)$",
                     System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace(rd.Url, "$1;$2")
                     .Split(";".ToCharArray(), 2);
 
-                MessageBox.Show(string.Join(";", p));
+                MessageBox.Show(string.Join(";", parts));
 
                 // Without both a server and a portal part, the login fields stay as they were.
-                if (p.Length != 2) return;
+                if (parts.Length != 2) return;
 
-                iServer.Text = p[0];
-                iPortal.Text = p[1];
+                iServer.Text = parts[0];
+                iPortal.Text = parts[1];
                 iUser.Text = rd.User;
                 iPwd.Text = rd.Pwd;
             }

@@ -36,22 +36,22 @@ namespace cydavia.PortalClient
         {
             get
             {
-                string badkey = GetKey(key);
-                if (!ContainsKey(badkey))
+                string datakey = GetKey(key);
+                if (!ContainsKey(datakey))
                     return "";
                 else
-                    return Data[badkey];
+                    return Data[datakey];
             }
             set
             {
-                string badkey = GetKey(key);
+                string datakey = GetKey(key);
                 if (value == null || value == "")
                 {
-                    if (ContainsKey(badkey))
-                        Data.Remove(badkey);
+                    if (ContainsKey(datakey))
+                        Data.Remove(datakey);
                 }
                 else
-                    Data[badkey] = value;
+                    Data[datakey] = value;
             }
         }
 
@@ -75,9 +75,9 @@ namespace cydavia.PortalClient
 
                     if (line.Contains("="))
                     {
-                        string[] line2 = line.Split("=".ToCharArray(), 2);
-                        if (line2.Length == 2)
-                            this[line2[0]] = line2[1];
+                        string[] pair = line.Split("=".ToCharArray(), 2);
+                        if (pair.Length == 2)
+                            this[pair[0]] = pair[1];
                     }
 
                 sr.Close();
@@ -98,9 +98,9 @@ namespace cydavia.PortalClient
 
                 if (line.Contains("="))
                 {
-                    string[] line2 = line.Split("=".ToCharArray(), 2);
-                    if (line2.Length == 2)
-                        this[line2[0]] = line2[1];
+                    string[] pair = line.Split("=".ToCharArray(), 2);
+                    if (pair.Length == 2)
+                        this[pair[0]] = pair[1];
                 }
         }
 
@@ -131,17 +131,17 @@ namespace cydavia.PortalClient
 
         public string GetKey(string key)
         {
-            string key1 = key.ToLower();
-            foreach (string key2 in Data.Keys)
-                if (key2.ToLower() == key1)
-                    return key2;
+            string lowerkey = key.ToLower();
+            foreach (string datakey in Data.Keys)
+                if (datakey.ToLower() == lowerkey)
+                    return datakey;
             return key;
         }
 
         public bool ContainsKey(string key)
         {
-            foreach (string key2 in Data.Keys)
-                if (key2 == key)
+            foreach (string datakey in Data.Keys)
+                if (datakey == key)
                     return true;
             return false;
         }

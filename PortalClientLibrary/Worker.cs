@@ -355,8 +355,8 @@ namespace cydavia.PortalClient
 				if (bytes == null)
 					return null;
 				listtext = Encoding.UTF8.GetString(bytes);
-				string[] d = listtext.Split("\n".ToCharArray());
-				if (d.Length < 2)
+				string[] lines = listtext.Split("\n".ToCharArray());
+				if (lines.Length < 2)
 				{
 					this.Log("Invalid server response format");
 					PortalService.MailError("Invalid server response format: " + listtext);
@@ -368,9 +368,9 @@ namespace cydavia.PortalClient
 						catch { }
 					return null;
 				}
-				else if(d[0] != "0")
+				else if(lines[0] != "0")
 				{
-					Log("Error receiving file list: " + d[1]);
+					Log("Error receiving file list: " + lines[1]);
 					PortalService.MailError("Error receiving file list: " + listtext);
 					if (INI["DisableEventLog"] != "1")
 						try
@@ -382,74 +382,74 @@ namespace cydavia.PortalClient
 				}
 				else
 				{
-                    if (d[1] == "0")
+                    if (lines[1] == "0")
                         return new List<PortalFile>();
-					this.Log("Parsing informations for " + d[1] + " files");
+					this.Log("Parsing informations for " + lines[1] + " files");
 					List<PortalFile> list = new List<PortalFile>();
 					_MoreAvailable = true;
 					int filecount = 0;
-					for (int i = 2; i < d.Length; i++)
+					for (int i = 2; i < lines.Length; i++)
 					{
-						if (d[i].Trim() == "")
+						if (lines[i].Trim() == "")
 							break;
 						filecount++;
 						_FileCounter++;
 						this.Log("Extracting informations for file #" + (i-1));
-						string[] f;
+						string[] fields;
 						try
 						{
-							f = Encoding.UTF8.GetString(Convert.FromBase64String(d[i])).Split("\n".ToCharArray());
+							fields = Encoding.UTF8.GetString(Convert.FromBase64String(lines[i])).Split("\n".ToCharArray());
 						}
 						catch
 						{
-							Log("WARNING: Could not decode file informations: " + d[i]);
-							Logging.Write("LINE: " + d[i]);
+							Log("WARNING: Could not decode file informations: " + lines[i]);
+							Logging.Write("LINE: " + lines[i]);
 							continue;
 						}
-						if (f.Length < 15)
+						if (fields.Length < 15)
 						{
-							Log("Seems to come from an old version: Awaiting a minimum of 15 properties, " + f.Length + " received");
+							Log("Seems to come from an old version: Awaiting a minimum of 15 properties, " + fields.Length + " received");
 							PortalService.MailError("It seems we're receiving data in an old format");
 							if (INI["DisableEventLog"] != "1")
 								try
 								{
-									LOG.WriteEntry(this.Config.Name + ": Data seems to come from an old version: Awaiting a minimum of 15 properties, " + f.Length + " received\n" + d[i], EventLogEntryType.Warning);
+									LOG.WriteEntry(this.Config.Name + ": Data seems to come from an old version: Awaiting a minimum of 15 properties, " + fields.Length + " received\n" + lines[i], EventLogEntryType.Warning);
 								}
 								catch { }
 							continue;
 						}
 						PortalFile file = new PortalFile();
-						file.ID = f[0];
-						file.Date = f[1];
-						file.Number = f[2];
-						file.Biller = f[3];
-						file.Type = f[4];
-						file.Amount = f[5];
-						file.Customer = f[6];
-						if (!this.Config.NeedXML || f[7] == "1")
+						file.ID = fields[0];
+						file.Date = fields[1];
+						file.Number = fields[2];
+						file.Biller = fields[3];
+						file.Type = fields[4];
+						file.Amount = fields[5];
+						file.Customer = fields[6];
+						if (!this.Config.NeedXML || fields[7] == "1")
 						{
-							if (!this.Config.NeedCSV || f[8] == "1")
+							if (!this.Config.NeedCSV || fields[8] == "1")
 							{
-								if (!this.Config.NeedSignature || f[9] == "1")
+								if (!this.Config.NeedSignature || fields[9] == "1")
 								{
-									if (!this.Config.NeedSignatureCheck || !this.Config.NeedSignature || f[9] != "1" || f[10] == "1")
+									if (!this.Config.NeedSignatureCheck || !this.Config.NeedSignature || fields[9] != "1" || fields[10] == "1")
 									{
-										if (!this.Config.NeedPDF || f[11] == "1")
+										if (!this.Config.NeedPDF || fields[11] == "1")
 										{
-											if (!this.Config.NeedTIFF || f[12] == "1")
+											if (!this.Config.NeedTIFF || fields[12] == "1")
 											{
 												try
 												{
-													file.NameMapping.LoadFromString(Encoding.Default.GetString(Convert.FromBase64String(f[13])));
+													file.NameMapping.LoadFromString(Encoding.Default.GetString(Convert.FromBase64String(fields[13])));
 												}
 												catch
 												{
-													Log("WARNING: Could not decode file mapping informations: " + f[13]);
-													Logging.Write("LINE: " + d[i]);
+													Log("WARNING: Could not decode file mapping informations: " + fields[13]);
+													Logging.Write("LINE: " + lines[i]);
 													continue;
 												}
 												file.FileName = file.NameMapping["att"];
-												file.UseNameMapping = f[14] == "1";
+												file.UseNameMapping = fields[14] == "1";
 												this.Log("Forced to load " + file.ID);
 												list.Add(file);
 											}
@@ -459,7 +459,7 @@ namespace cydavia.PortalClient
 							}
 						}
 					}
-					if (int.Parse(d[1]) != filecount)
+					if (int.Parse(lines[1]) != filecount)
 					{
 						Log("More files are available from server");
 						_MoreAvailable = true;
@@ -716,7 +716,7 @@ namespace cydavia.PortalClient
 					id.Append(String.Format("{0:X2}", hashpart));
 
 				string bwsource = id.ToString();
-				List<string> abc = new List<string>();
+				List<string> attachments = new List<string>();
 				foreach (string f in Directory.GetFiles(Path.Combine(Path.GetTempPath(), file.FileName)))
 				{
 					if (f != file.GetFileByType("pdf", action, true))
@@ -725,7 +725,7 @@ namespace cydavia.PortalClient
 						if (File.Exists(t))
 							File.Delete(t);
 						File.Move(f, t);
-						abc.Add(t);
+						attachments.Add(t);
 					}
 				}
 				if(File.Exists(Path.Combine(action.TargetDirectory, "bw" + bwsource + ".pdf")))
@@ -801,7 +801,7 @@ namespace cydavia.PortalClient
 					sw.Write(del + "02" + del + "[PORTAL.Belegdatum=" + file.Date + "]");
 					sw.Write(del + "02" + del + "[PORTAL.Bruttobetrag=" + file.Amount + "]");
 					sw.Write(del + "02" + del + "[PORTAL.Kundennummer=" + file.Customer + "]");
-					foreach (string add in abc)
+					foreach (string add in attachments)
 						sw.Write(del + "04" + del + "[" + add + "]");
 					sw.WriteLine(del);
 					sw.Close();

@@ -38,23 +38,23 @@ namespace cydavia.PortalClient
         {
             InitializeComponent();
 
-            ServiceInstaller ServiceInstaller = new ServiceInstaller();
+            ServiceInstaller serviceInstaller = new ServiceInstaller();
 
-            ServiceInstaller.ServiceName = "maxx PORTAL 2 Windows Client Service";
-            ServiceInstaller.DisplayName = "maxx PORTAL 2 Windows Client Service";
-            ServiceInstaller.Description = "cydavia PORTAL DOWNLOAD Dienst zum Download von Belegen von einem cydavia PORTAL Server";
-            ServiceInstaller.StartType = ServiceStartMode.Automatic;
+            serviceInstaller.ServiceName = "maxx PORTAL 2 Windows Client Service";
+            serviceInstaller.DisplayName = "maxx PORTAL 2 Windows Client Service";
+            serviceInstaller.Description = "cydavia PORTAL DOWNLOAD Dienst zum Download von Belegen von einem cydavia PORTAL Server";
+            serviceInstaller.StartType = ServiceStartMode.Automatic;
 
-            base.Installers.Add(ServiceInstaller);
+            base.Installers.Add(serviceInstaller);
 
-            ServiceProcessInstaller Process = new ServiceProcessInstaller();
+            ServiceProcessInstaller processInstaller = new ServiceProcessInstaller();
             // LocalSystem needs no credentials, so Username and Password stay null and InstallUtil
             // does not prompt for them.
-            Process.Account = ServiceAccount.LocalSystem;
-            Process.Username = null;
-            Process.Password = null;
+            processInstaller.Account = ServiceAccount.LocalSystem;
+            processInstaller.Username = null;
+            processInstaller.Password = null;
 
-            base.Installers.Add(Process);
+            base.Installers.Add(processInstaller);
         }
     }
 
